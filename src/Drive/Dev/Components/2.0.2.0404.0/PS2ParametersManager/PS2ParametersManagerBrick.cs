@@ -3034,6 +3034,7 @@ namespace Ps2ParametersManager
         /// <param name="checkForPersistence"></param>
         private void UpdateRamParameterPersistenceProperty(string parameterId, bool checkForPersistence)
         {
+            SetPersistanceOfParameter(parameterId, checkForPersistence);
         }
 
         /// <summary>

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using System.Text.RegularExpressions;
 using ParametersManager.Descriptors.DataTypes;
 using ParametersManager.Descriptors.DataTypes.Enums;
@@ -173,7 +172,7 @@ namespace ParametersManager.Valorizations.Attributes
         }
 
         /// <summary>
-        /// The given raw or displayed value for the data type of the attribute; false when it can't be.
+        /// Displayed text of the given raw or displayed value, null when it can't be converted.
         /// </summary>
         internal string ToDisplayed(string text)
         {
@@ -362,14 +361,13 @@ namespace ParametersManager.Valorizations.Attributes.Enum
         /// <inheritdoc/>
         public IEnumerable<string> GetPossibleDisplayedValues()
         {
-            return type.Values.Select(entry => entry.Displayed);
+            return type.DisplayedValues();
         }
 
         /// <inheritdoc/>
         public string GetCodeValueFromDisplayedValue(string displayedValue)
         {
-            EnumValue entry = type.Find(displayedValue);
-            return entry == null ? null : entry.Code;
+            return type.CodeOf(displayedValue);
         }
 
         /// <inheritdoc/>
@@ -409,14 +407,13 @@ namespace ParametersManager.Valorizations.Attributes.Mixed
         /// <inheritdoc/>
         public IEnumerable<string> GetPossibleDisplayedValues()
         {
-            return specialValues.Values.Select(entry => entry.Displayed);
+            return specialValues.DisplayedValues();
         }
 
         /// <inheritdoc/>
         public string GetCodeValueFromDisplayedValue(string displayedValue)
         {
-            EnumValue entry = specialValues.Find(displayedValue);
-            return entry == null ? null : entry.Code;
+            return specialValues.CodeOf(displayedValue);
         }
 
         /// <inheritdoc/>

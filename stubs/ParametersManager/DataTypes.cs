@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using ParametersManager.Descriptors.DataTypes;
 
 namespace ParametersManager.Descriptors.DataTypes
@@ -62,6 +63,23 @@ namespace ParametersManager.Descriptors.DataTypes.Enums
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// Displayed texts of the listed values.
+        /// </summary>
+        public IEnumerable<string> DisplayedValues()
+        {
+            return Values.Select(entry => entry.Displayed);
+        }
+
+        /// <summary>
+        /// Code of the listed value of the given text, null if none.
+        /// </summary>
+        public string CodeOf(string text)
+        {
+            EnumValue entry = Find(text);
+            return entry == null ? null : entry.Code;
         }
     }
 

@@ -97,7 +97,10 @@ public class JobTests
         Assert.Equal(eConfId.Conf1, drive.Port.GetActiveConfiguration());
         Assert.Equal("Conf1", drive.Port.GetActiveConfID());
         Assert.Equal("45", drive.Text("RAM", "ACC"));
-        Assert.Contains(Resources.ACTIVE_CONF_TITLE, drive.Host.UserFunctions.ShownTitles);
+        Assert.Equal(new[] { Resources.ACTIVE_CONF_TITLE }, drive.Host.UserFunctions.ShownTitles);
+        Assert.True(drive.Set("RAM", "HSP", 1500));
+        Assert.Equal(eConfId.Conf1, drive.Port.GetActiveConfiguration());
+        Assert.Equal("CNF1", drive.Text("RAM", "CNFS"));
     }
 
     [Fact]

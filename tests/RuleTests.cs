@@ -86,13 +86,13 @@ public class RuleTests
         drive.Port.DisableUpdateConsistency(eConfId.Conf0);
         drive.Port.DisableUpdateConsistency(eConfId.Conf0);
         drive.Port.EnableUpdateConsistency(eConfId.Conf0);
-        drive.Port.ActiveInterpreter.SetParameterCurrentValue("CNFS", 3);
+        drive.Port.ActiveInterpreter.SetParameterCurrentValue("COD", 1234);
         drive.Port.UpdateParameters();
-        Assert.Equal(eConfId.Conf0, drive.Port.GetActiveConfiguration());
+        Assert.Equal(0, drive.Gp(eConfId.Conf1, "COD"));
         drive.Port.EnableUpdateConsistency(eConfId.Conf0);
-        drive.Port.ActiveInterpreter.SetParameterCurrentValue("CNFS", 2);
+        drive.Port.ActiveInterpreter.SetParameterCurrentValue("COD", 4321);
         drive.Port.UpdateParameters();
-        Assert.Equal(eConfId.Conf1, drive.Port.GetActiveConfiguration());
+        Assert.Equal(4321, drive.Gp(eConfId.Conf1, "COD"));
     }
 
     [Theory]

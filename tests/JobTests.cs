@@ -259,8 +259,16 @@ public class JobTests
     [Fact]
     public void ReleaseFinalizesTheInterpretersAndLetsGoOfTheHost()
     {
-        Drive drive = Drive.Start();
+        List<string> model = new List<string> { Drive.ModelFile };
+        Drive drive = Drive.Start(before: d => d.Host.Topology(Drive.DriveTemp + "Drive_IsStandardMode").ChangeFrom(Drive.User, "YES"), load: brick =>
+        {
+            brick.LoadModelsFromFiles(model, null);
+            brick.LoadModelsFromFiles(model, null);
+        });
         IAttribute acc = drive.Value("Conf1", "ACC");
+        IAttribute tfrReadonly = drive.Attribute("RAM", "TFR", "readonly");
+        List<string> events = new List<string>();
+        drive.Host.Kernel.ServicesManager.SubscribeEvent("OnParameterChanged", events.Add);
         Ps2Interpreter.IPs2Interpreter interpreter = drive.Port.DicoGpByConfId[eConfId.Conf1].ps2Interpreter;
         List<string> visibility = drive.Record("DeviceView.TabsPanel.ChangeVisibilityOfTab");
         drive.Brick.Release();
@@ -268,6 +276,12 @@ public class JobTests
         Assert.Empty(drive.Port.DicoGpByConfId);
         Assert.False(interpreter.GetParameterCurrentValue("ACC", out _));
         Assert.True(acc.ChangeFrom(Drive.User, 45));
+        drive.SetEnv("CFG#DeviceStates|PRM#MotorRunning|ATB#value", true);
+        drive.SetEnv(Drive.Persist, true);
+        drive.SetEnv("CFG#ApplicativeStates|ATB#SwitchMode", "EXPERT_ONLY");
+        Assert.False(tfrReadonly.AsBoolean());
+        Assert.Empty(events);
+        Assert.Equal("YES", drive.Host.Topology(Drive.DriveNew + "Drive_IsStandardMode").AsString());
         drive.SetEnv(Drive.Synchronized, "YES");
         drive.Host.SystemDevice.ApplyTopology(false);
         Assert.Empty(visibility);

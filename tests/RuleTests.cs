@@ -53,6 +53,8 @@ public class RuleTests
         Drive drive = Drive.Start(topology: false, config: config);
         Assert.Equal(new[] { Resources.InvalidLibraryFileTitle }, drive.Host.DriveFunctions.ShownTitles);
         Assert.Empty(drive.Port.DicoGpByConfId);
+        drive.Brick.Release();
+        Assert.True(drive.Port.Relased);
         Directory.Delete(folder, true);
     }
 

@@ -382,7 +382,7 @@ namespace Ps2ParametersManager
         /// <summary>
         /// Names of the persisted groups
         /// </summary>
-        List<string> persistedGroupNames;
+        List<string> persistedGroupNames = new List<string>();
 
         IAttribute pr2Attribute;
         IAttribute pr4Attribute;
@@ -572,17 +572,17 @@ namespace Ps2ParametersManager
         /// <summary>
         /// Dico parameter 'Value' attribute by mnemo for RAM configuration.
         /// </summary>
-        Dictionary<IAttribute, string> RAMConfiguration_dicoParamMnemoByAttValue = null;
+        Dictionary<IAttribute, string> RAMConfiguration_dicoParamMnemoByAttValue = new Dictionary<IAttribute, string>();
  
         /// <summary>
         /// Dico parameter mnemo by 'Protection' attribute for RAM configuration.
         /// </summary>
-        Dictionary<IAttribute, string> RAMConfiguration_dicoParamMnemoByProtectionAttValue = null;
+        Dictionary<IAttribute, string> RAMConfiguration_dicoParamMnemoByProtectionAttValue = new Dictionary<IAttribute, string>();
 
         /// <summary>
         /// Dico parameter by mnemo for RAM configuration.
         /// </summary>
-        Dictionary<string, IParameter> RAMConfiguration_dicoParamByMnemo = null;
+        Dictionary<string, IParameter> RAMConfiguration_dicoParamByMnemo = new Dictionary<string, IParameter>();
 
         /// <summary>
         /// Current active configuration GP Id.
@@ -976,6 +976,7 @@ namespace Ps2ParametersManager
                 synchronizationAtt = pamPort.GetAttribute(SYNCHRONIZATION_STATUS_ATTRIBUT_PATH);
                 if (synchronizationAtt != null)
                 {
+                    synchronizationAtt.ValueChanged -= new IAttributeValueChangedHandler(synchronizationAtt_ValueChanged);
                     synchronizationAtt.ValueChanged += new IAttributeValueChangedHandler(synchronizationAtt_ValueChanged);
                 }
 
@@ -984,6 +985,8 @@ namespace Ps2ParametersManager
 
                 if (refreshStatus != null)
                 {
+                    refreshStatus.ValueChanged -= new IAttributeValueChangedHandler(refreshStatus_ValueChanged);
+                    refreshStatus.ValueChanged -= new IAttributeValueChangedHandler(refreshStatus_ValueChanged);
                     refreshStatus.ValueChanged += new IAttributeValueChangedHandler(refreshStatus_ValueChanged);
                 }
                 if (refreshStatus != null)
@@ -1012,15 +1015,19 @@ namespace Ps2ParametersManager
                 }
                 if (forcedLocalAtt != null)
                 {
+                    forcedLocalAtt.ValueChanged -= new IAttributeValueChangedHandler(UpdateGatingStatus);
                     forcedLocalAtt.ValueChanged += new IAttributeValueChangedHandler(UpdateGatingStatus);
                 }
                 if (motorRunningAtt != null)
                 {
+                    motorRunningAtt.ValueChanged -= new IAttributeValueChangedHandler(UpdateGatingStatus);
+                    motorRunningAtt.ValueChanged -= new IAttributeValueChangedHandler(motorRunningAtt_ValueChanged);
                     motorRunningAtt.ValueChanged += new IAttributeValueChangedHandler(UpdateGatingStatus);
                     motorRunningAtt.ValueChanged += new IAttributeValueChangedHandler(motorRunningAtt_ValueChanged);
                 }
                 if (editingModeAtt != null)
                 {
+                    editingModeAtt.ValueChanged -= new IAttributeValueChangedHandler(UpdateGatingStatus);
                     editingModeAtt.ValueChanged += new IAttributeValueChangedHandler(UpdateGatingStatus);
                 }
 
@@ -1028,6 +1035,7 @@ namespace Ps2ParametersManager
                 switchMode = pamPort.GetAttribute(switchModePath);
                 if (switchMode != null)
                 {
+                    switchMode.ValueChanged -= new IAttributeValueChangedHandler(switchmodeAtt_ValueChanged);
                     switchMode.ValueChanged += new IAttributeValueChangedHandler(switchmodeAtt_ValueChanged);
                 }
             }
@@ -1200,6 +1208,7 @@ namespace Ps2ParametersManager
                                 UpdateErrorParametersPersistance(false);
                             }
 
+                            persistAttribute.ValueChanged -= new IAttributeValueChangedHandler(OnPersistAttributeValueChanged);
                             persistAttribute.ValueChanged += new IAttributeValueChangedHandler(OnPersistAttributeValueChanged);
                         }
                     }
@@ -2028,6 +2037,7 @@ namespace Ps2ParametersManager
             if (refreshStatus != null)
             {
                 refreshStatus.ValueChanged -= new IAttributeValueChangedHandler(refreshStatus_ValueChanged);
+                refreshStatus.ValueChanged -= new IAttributeValueChangedHandler(refreshStatus_ValueChanged);
             }
             if (systemDevice != null)
             {
@@ -2084,6 +2094,23 @@ namespace Ps2ParametersManager
             if (motorRunningAtt != null)
             {
                 motorRunningAtt.ValueChanged -= motorRunningAtt_ValueChanged;
+                motorRunningAtt.ValueChanged -= new IAttributeValueChangedHandler(UpdateGatingStatus);
+            }
+            if (forcedLocalAtt != null)
+            {
+                forcedLocalAtt.ValueChanged -= new IAttributeValueChangedHandler(UpdateGatingStatus);
+            }
+            if (editingModeAtt != null)
+            {
+                editingModeAtt.ValueChanged -= new IAttributeValueChangedHandler(UpdateGatingStatus);
+            }
+            if (switchMode != null)
+            {
+                switchMode.ValueChanged -= new IAttributeValueChangedHandler(switchmodeAtt_ValueChanged);
+            }
+            if (persistAttribute != null)
+            {
+                persistAttribute.ValueChanged -= new IAttributeValueChangedHandler(OnPersistAttributeValueChanged);
             }
             base.Releasing();
             m_Released = true;

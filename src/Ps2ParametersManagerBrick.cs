@@ -184,7 +184,7 @@ namespace Ps2ParametersManager
         ISystemDevice systemDevice = null;
 
         /// <summary>
-        /// Device instance less1 the DeviceModule.
+        /// Device instance of the DeviceModule.
         /// </summary>
         DeviceBrick atv71DeviceBrick = null;
 
@@ -406,7 +406,7 @@ namespace Ps2ParametersManager
         IAttribute commandActiveAttribute;
         IAttribute activeConfigAttribute;
         IAttribute activeParameterSetAttribute;
-        IAttribute downGradeCOMAttributePath;
+        IAttribute downGradeCOMAttribute;
 
         /// <summary>
         /// Device parameters model.
@@ -934,7 +934,7 @@ namespace Ps2ParametersManager
         /// </summary>
         protected virtual void Pretreatments(bool bConfLoading)
         {
-            bool decideToMakeBackup = true;
+            bool gpLibraryInitialized = true;
             isInPretreatmentsMode = true;
 
             //We store the deviceModel
@@ -967,9 +967,9 @@ namespace Ps2ParametersManager
             if (pamPort != null)
             {
                 //Management of the missing tab page in case of Ethernet drive
-                if (downGradeCOMAttributePath == null)
+                if (downGradeCOMAttribute == null)
                 {
-                    downGradeCOMAttributePath = pamPort.GetAttribute(_DownGradeCOMPath);
+                    downGradeCOMAttribute = pamPort.GetAttribute(_DownGradeCOMPath);
                 }
 
                 //We get the synchronizationAtt
@@ -1045,11 +1045,11 @@ namespace Ps2ParametersManager
                 {
                     if (!DicoGpByConfStrId.ContainsKey(configuration.Id))//if no gp has been instanciated for this configuration yet
                     {
-                        if (!decideToMakeBackup)                                  // MantisId: 0012580
+                        if (!gpLibraryInitialized)                                // MantisId: 0012580
                         {
                             break;
                         }
-                        decideToMakeBackup = InstanciateConfigurationGp(configuration);
+                        gpLibraryInitialized = InstanciateConfigurationGp(configuration);
                     }
                     if (!configuration.Id.Equals("UNITS"))
                     {
@@ -1140,7 +1140,7 @@ namespace Ps2ParametersManager
 
                 }
 
-                if (decideToMakeBackup)
+                if (gpLibraryInitialized)
                 {
                     // Store persisted groups name
                     persistedGroupNames = new List<string>();
@@ -1166,7 +1166,7 @@ namespace Ps2ParametersManager
                         }
                     }
 
-                    IAttribute isStandardModeAttribute = null;
+                    IAttribute showPersistCheckboxAttribute = null;
                     string PMId = Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel";
                     ParametersManagerBrick PM = Kernel.ElementsProvider.GetElement<ParametersManagerBrick>(PMId);
 
@@ -1175,21 +1175,21 @@ namespace Ps2ParametersManager
                         // Get the show persist checkbox attribute
                         if (pamPort != null)
                         {
-                            isStandardModeAttribute = pamPort.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#ShowPersistCheckbox");
+                            showPersistCheckboxAttribute = pamPort.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#ShowPersistCheckbox");
                         }
 
                         // Get persist attribute
                         persistAttribute = PM.parameterManagerPort.GetAttribute("MDL#ExtraDataPM|CFG#ErrorStaus|ATB#Persist");
 
-                        if (null != isStandardModeAttribute)
+                        if (null != showPersistCheckboxAttribute)
                         {
                             if (IsStandardMode())
                             {
-                                isStandardModeAttribute.ChangeFrom(this, true);
+                                showPersistCheckboxAttribute.ChangeFrom(this, true);
                             }
                             else
                             {
-                                isStandardModeAttribute.ChangeFrom(this, false);
+                                showPersistCheckboxAttribute.ChangeFrom(this, false);
                             }
                         }
 
@@ -1448,10 +1448,10 @@ namespace Ps2ParametersManager
         {
             if (ramConfiguration != null)
             {
-                IParameter lftParameter = ramConfiguration.GetParameter(parameterId);
-                if (lftParameter != null)
+                IParameter parameter = ramConfiguration.GetParameter(parameterId);
+                if (parameter != null)
                 {
-                    lftParameter.Persisted = persist;
+                    parameter.Persisted = persist;
                 }
             }
         }
@@ -1773,7 +1773,7 @@ namespace Ps2ParametersManager
 
         public Dictionary<string, ushort> retrieveExtendedValues()
         {
-            string[] retreivedValue ={    "NCV",
+            string[] extendedValueNames ={    "NCV",
                                         "VCAL",
                                         "VGP",
                                         "VFD",
@@ -1790,7 +1790,7 @@ namespace Ps2ParametersManager
             IParameter drive_Identification = systemPM.GetElement(DRIVE_IDENTIFICATION_ELEMENT) as IParameter;
 
             Dictionary<string, ushort> dico = new Dictionary<string, ushort>();
-            foreach (string retreivedParameter in retreivedValue)
+            foreach (string retreivedParameter in extendedValueNames)
             {
                 IAttribute attribute = drive_Identification.GetAttribute(string.Format(DRIVE_NAME_PATTERN, retreivedParameter));
                 ushort retreivedValueFromPm = 0;
@@ -2563,9 +2563,9 @@ namespace Ps2ParametersManager
 
                 parametersToUpdate = gp.mnemos;
 
-                bool tempBoolGpToPmNctu = gpsToCopyToPm.Contains(gp.ConfId);
+                bool gpAlreadyQueued = gpsToCopyToPm.Contains(gp.ConfId);
 
-                if (!tempBoolGpToPmNctu)
+                if (!gpAlreadyQueued)
                 {
                     shouldStockGps = true;
                 }
@@ -2660,7 +2660,7 @@ namespace Ps2ParametersManager
                 {
                     if (this.ps2ParametersManagerDebugLogger.IsInfoEnabled)
                     {
-                        if (!tempBoolGpToPmNctu)
+                        if (!gpAlreadyQueued)
                         {
                             this.ps2ParametersManagerDebugLogger.InfoFormat(_InformationMsgGpToPmUpdateDelayed,
                                 this.GetType().FullName, _FunctionNameUpdateParameters, gp.ConfId);
@@ -2945,7 +2945,7 @@ namespace Ps2ParametersManager
             Int32 parameterValue = 0;
             if (gp.ps2Interpreter.GetParameterCurrentValue(sMnemo, out parameterValue) || forceUpdate)
             {
-                if (string.Equals(sMnemo, "VGP") && downGradeCOMAttributePath != null && (downGradeCOMAttributePath.AsBoolean()))
+                if (string.Equals(sMnemo, "VGP") && downGradeCOMAttribute != null && (downGradeCOMAttribute.AsBoolean()))
                 {
                     return;
                 }
@@ -3183,9 +3183,9 @@ namespace Ps2ParametersManager
             int paramMin = 0;
             int paramMax = 0;
 
-            bool validDo = gp.ps2Interpreter.GetNumericalParameterMinMaxValue(sMnemo, out paramMin, out paramMax);
+            bool valid = gp.ps2Interpreter.GetNumericalParameterMinMaxValue(sMnemo, out paramMin, out paramMax);
             rangeMinMax = _GetRangeFromMinMax(paramMin, paramMax);
-            bool ret = validDo || forceUpdate;
+            bool ret = valid || forceUpdate;
             if (ret)
             {
                 IExtendedAttribute paramMinAttribut = parameter.GetAttribute("MinValue");
@@ -3246,10 +3246,10 @@ namespace Ps2ParametersManager
         {
 
             Dictionary<Int32, String> paramPossibleValues = null;
-            bool validDo = gp.ps2Interpreter.GetParameterPossibleValues(sMnemo, out paramPossibleValues);
+            bool valid = gp.ps2Interpreter.GetParameterPossibleValues(sMnemo, out paramPossibleValues);
             rangePossibleValues = _GetPossibleValuesRange(paramPossibleValues.Values);
 
-            if (!validDo)
+            if (!valid)
             {
                 return forceUpdate;
             }
@@ -3693,10 +3693,10 @@ namespace Ps2ParametersManager
         {
             lock (PS2ParametersManagerBrickLocker)
             {
-                ushort conf0Value = (ushort)this.ActiveGP.ps2Interpreter.GetParameterCurrentValueDirectGPRead(_CNF1_PARAMETER_NAME_STR);
-                ushort conf1Value = (ushort)this.ActiveGP.ps2Interpreter.GetParameterCurrentValueDirectGPRead(_CNF2_PARAMETER_NAME_STR);
+                ushort cnf1Value = (ushort)this.ActiveGP.ps2Interpreter.GetParameterCurrentValueDirectGPRead(_CNF1_PARAMETER_NAME_STR);
+                ushort cnf2Value = (ushort)this.ActiveGP.ps2Interpreter.GetParameterCurrentValueDirectGPRead(_CNF2_PARAMETER_NAME_STR);
 
-                if (conf0Value != 0 || conf1Value != 0) //if it is multiconf
+                if (cnf1Value != 0 || cnf2Value != 0) //if it is multiconf
                 {
                     ushort multimotorValue = (ushort)this.ActiveGP.ps2Interpreter.GetParameterCurrentValueDirectGPRead(_CHM_PARAMETER_NAME_STR);
 
@@ -3939,17 +3939,17 @@ namespace Ps2ParametersManager
         /// </summary>
         private void UpdateRAMConfigurationFromActiveConf()
         {
-                List<IParameter> drpList = ramConfiguration.GetParameters() as List<IParameter>;
+                List<IParameter> ramParameters = ramConfiguration.GetParameters() as List<IParameter>;
                 string driveActiveConfID = GetActiveConfID(this.ActiveGP.ConfId);
 
                 //Common parameters must not be updated
-                foreach (IParameter drp in drpList)
+                foreach (IParameter ramParameter in ramParameters)
                 {
                     IParameter activeParam =
-                        deviceModel.GetConfiguration(driveActiveConfID).GetParameter(drp.Id);
-                    if (activeParam != null && !IsItACommonParameter(drp.Id))
+                        deviceModel.GetConfiguration(driveActiveConfID).GetParameter(ramParameter.Id);
+                    if (activeParam != null && !IsItACommonParameter(ramParameter.Id))
                     {
-                        UpdateParameter(drp.Id, ActiveGP, true);
+                        UpdateParameter(ramParameter.Id, ActiveGP, true);
                     }
                 }
         }

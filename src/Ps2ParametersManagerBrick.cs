@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Text;
 using System.Xml;
 using log4net;
@@ -1499,26 +1498,21 @@ namespace Ps2ParametersManager
             bool IsItStandardMode = false;
 
             string isStandardModeStr = null;
-            string isStandardModeStr1 = null;
 
             if (systemDevice != null)
             {
 
                 DeviceBrick deviceBrick = (DeviceBrick)systemDevice;
 
-                IAttribute topologyDefaultAccessAttribute =
+                IAttribute isStandardModeAttribute =
                     deviceBrick.ParametersManager.GetModel("Topology").GetConfiguration("System_New").GetSubConfiguration("Drive_New").
                     GetParameter("Drive_Identification").GetAttribute("Drive_IsStandardMode");
-                if (topologyDefaultAccessAttribute != null)
+                if (isStandardModeAttribute != null)
                 {
-                    isStandardModeStr1 = topologyDefaultAccessAttribute.AsString();
+                    isStandardModeStr = isStandardModeAttribute.AsString();
                 }
 
                 if (!string.IsNullOrEmpty(isStandardModeStr) && isStandardModeStr.ToUpper() == SynchronizedYes)
-                {
-                    IsItStandardMode = true;
-                }
-                else if (!string.IsNullOrEmpty(isStandardModeStr1) && isStandardModeStr1.ToUpper() == SynchronizedYes)
                 {
                     IsItStandardMode = true;
                 }
@@ -1721,7 +1715,7 @@ namespace Ps2ParametersManager
         {
             bool toReturn = true;
             IExtendedAttribute gpAttribute = configuration.GetAttribute("NeedGpInstance") as IExtendedAttribute;
-            if ((gpAttribute != null) && (((IAttribute) gpAttribute).AsString() == Boolean.TrueString))
+            if ((gpAttribute != null) && (gpAttribute.AsString() == Boolean.TrueString))
             {
                 struct_GP gp = new struct_GP();
                 gp.ps2Interpreter = InstantiatePs2Interpreter();
@@ -1782,7 +1776,6 @@ namespace Ps2ParametersManager
                                         "EBHT",
                                         "NCVE",
                                         "C1CT"};
-            bool ret = true;
             ParametersManagerBrick systemPM = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(
                  string.Format("{0}#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel", kernel.DomainId));
 
@@ -1797,7 +1790,7 @@ namespace Ps2ParametersManager
                 if (attribute != null)
                 {
                     string val = attribute.AsString();
-                    ret &= UInt16.TryParse(val, out retreivedValueFromPm);
+                    UInt16.TryParse(val, out retreivedValueFromPm);
                 }
                 //If we are in case of C1CT value and it is empty we don't put anything into the gp, so the attribute is not visible
                 if (attribute != null && retreivedParameter == "C1CT")
@@ -1833,19 +1826,6 @@ namespace Ps2ParametersManager
         private void systemDevice_TopologyApplied()
         {
             UpdateIdentificationParameters();
-            ParametersManagerBrick systemPM = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(
-                            string.Format("{0}#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel", kernel.DomainId));
-            IParameter identificationParameter = systemPM.GetElement(DRIVE_IDENTIFICATION_ELEMENT) as IParameter;
-
-            bool ret = true;
-            IAttribute attribute = identificationParameter.GetAttribute("Drive_VGP");
-            ushort retreivedValueFromPm = 0;
-            string val = string.Empty;
-            if (attribute != null)
-            {
-                val = attribute.AsString();
-                ret &= UInt16.TryParse(val, out retreivedValueFromPm);
-            }
             EnableConsistency();
             UpdateParameters(false, true);
 
@@ -1972,12 +1952,12 @@ namespace Ps2ParametersManager
                 foreach (IExtendedAttribute attrib in gp.dicoParamMnemoByAttValue.Keys)
                 {
                     if(attrib!=null)
-                        (attrib as IAttribute).ValueChanged -= new IAttributeValueChangedHandler(ParameterValueHasChanged);
+                        attrib.ValueChanged -= new IAttributeValueChangedHandler(ParameterValueHasChanged);
                 }
                 foreach (IExtendedAttribute attrib in gp.dicoParamMnemoByProtectionAttValue.Keys)
                 {
                     if (attrib != null)
-                        (attrib as IAttribute).ValueChanged -= new IAttributeValueChangedHandler(attProtectionStatus_ValueChanged);
+                        attrib.ValueChanged -= new IAttributeValueChangedHandler(attProtectionStatus_ValueChanged);
                 }
                 gp.dicoParamByMnemo.Clear();
                 gp.dicoParamMnemoByAttValue.Clear();
@@ -1986,12 +1966,12 @@ namespace Ps2ParametersManager
 
             foreach (IExtendedAttribute attrib in RAMConfiguration_dicoParamMnemoByAttValue.Keys)
             {
-                (attrib as IAttribute).ValueChanged -= new IAttributeValueChangedHandler(ParameterValueHasChanged);
+                attrib.ValueChanged -= new IAttributeValueChangedHandler(ParameterValueHasChanged);
             }
 
             foreach (IExtendedAttribute attrib in RAMConfiguration_dicoParamMnemoByProtectionAttValue.Keys)
             {
-                (attrib as IAttribute).ValueChanged -= new IAttributeValueChangedHandler(attProtectionStatus_ValueChanged);
+                attrib.ValueChanged -= new IAttributeValueChangedHandler(attProtectionStatus_ValueChanged);
             }
 
             foreach (IParameter attrib in RAMConfiguration_dicoParamByMnemo.Values)
@@ -2188,12 +2168,6 @@ namespace Ps2ParametersManager
                                                            IAttribute attribute)
         {
             struct_GP GP = new struct_GP();
-            StackTrace stackTrace = new StackTrace();
-            StackFrame[] stackFrames = stackTrace.GetFrames();
-
-            IParameter changedParameter = (IParameter)attribute.Parent;
-
-            bool modfied = changedParameter.IsModifiedFromDefault;
 
             lock (PS2ParametersManagerBrickLocker)
             {
@@ -2313,8 +2287,7 @@ namespace Ps2ParametersManager
                     {
                         int value = Convert.ToInt32(attributeValue.AsString());
                         string valueCrude = Convert.ToString(value, 2).PadLeft(16, '0');
-                        char[] cArray = null;
-                        cArray = valueCrude.ToCharArray();
+                        char[] cArray = valueCrude.ToCharArray();
 
                         Array.Reverse(cArray);
 
@@ -2333,7 +2306,7 @@ namespace Ps2ParametersManager
                         Array.Reverse(cArray);
                         valueCrude = new string(cArray);
 
-                        Int64 decValue = Convert.ToInt64(valueCrude.ToString(), 2);
+                        Int64 decValue = Convert.ToInt64(valueCrude, 2);
                         BRHEditing.ChangeFrom(this, true);
                         attributeValue.ChangeFrom(this, decValue.ToString());
                         BRHEditing.ChangeFrom(this, false);
@@ -2444,7 +2417,7 @@ namespace Ps2ParametersManager
                 case Parameter.enumType.enum_NUM:
 
                     if (attribute.DataType is AbstractEnumType ||
-                        (attribute.DataType) is AbstractMixedType)
+                        attribute.DataType is AbstractMixedType)
                     {
                         oValue = attribute.AsObject();
                     }
@@ -2559,18 +2532,11 @@ namespace Ps2ParametersManager
         {
             lock (PS2ParametersManagerBrickLocker)
             {
-                bool shouldStockGps = false;
-
                 parametersToUpdate = gp.mnemos;
 
                 bool gpAlreadyQueued = gpsToCopyToPm.Contains(gp.ConfId);
 
                 if (!gpAlreadyQueued)
-                {
-                    shouldStockGps = true;
-                }
-
-                if (shouldStockGps)
                 {
                     gpsToCopyToPm.Add(gp.ConfId);
                     gpParametersToCopyToPm.Add(parametersToUpdate);
@@ -2587,8 +2553,7 @@ namespace Ps2ParametersManager
                     this.isUpdatingFromGpToPm = true;
                     this.setDataSetModifiedDelayed = false;
 
-                    int countGpToUpdate = gpsToCopyToPm.Count;
-                    while (countGpToUpdate > 0)
+                    while (gpsToCopyToPm.Count > 0)
                     {
                         eConfId tempConfId = gpsToCopyToPm[0];
                         gp = this.DicoGpByConfId[tempConfId];
@@ -2603,8 +2568,7 @@ namespace Ps2ParametersManager
                         }
 
                         bool bInhibateAttributeValueChangedEventTemp = this.bInhibateAttributeValueChangedEvent;
-                        bool containsKeyconfigureId = disableUpdateConsistencyConfigurations.ContainsKey(tempConfId);
-                        if (tempConfId != this.ActiveGPId || containsKeyconfigureId)
+                        if (tempConfId != this.ActiveGPId || disableUpdateConsistencyConfigurations.ContainsKey(tempConfId))
                         {
                             this.bInhibateAttributeValueChangedEvent = true;
                         }
@@ -2632,9 +2596,6 @@ namespace Ps2ParametersManager
                             this.ps2ParametersManagerDebugLogger.InfoFormat(_InformationMsgRemoveGpToPmFromUpdate,
                                 this.GetType().FullName, _FunctionNameUpdateParameters, tempConfId);
                         }
-
-
-                        countGpToUpdate = gpsToCopyToPm.Count;
                     }
 
                     if (this.ps2ParametersManagerDebugLogger.IsInfoEnabled)
@@ -2717,7 +2678,6 @@ namespace Ps2ParametersManager
                         UpdateParameterValueProperty(parameter);
 
                         IExtendedAttribute valueAttribut = parameter.GetAttribute(AttributeNames.Value);
-                        IExtendedAttribute factoryValueAtt = parameter.GetAttribute("FactoryValue");
 
                         //Let us recover range properties
                         if (parameter.Id == "UELC")
@@ -3394,10 +3354,7 @@ namespace Ps2ParametersManager
         /// </summary>
         public bool GetParameterSignedStatus(string sMnemo)
         {
-            bool toReturn = false;
-
-            toReturn = ActiveGP.ps2Interpreter.GetParameterSignedStatus(sMnemo);
-            return toReturn;
+            return ActiveGP.ps2Interpreter.GetParameterSignedStatus(sMnemo);
         }
         #endregion Ps2Interpreter library interface overrirde
         /// <summary>
@@ -3531,7 +3488,7 @@ namespace Ps2ParametersManager
             bool conversionRequired = true;
             try
             {
-                IEnumerable<string> list = (attribute).GetPossibleDisplayedValues();
+                IEnumerable<string> list = attribute.GetPossibleDisplayedValues();
                 foreach (string item in list)
                 {
                     if (item == valueToTest)
@@ -3860,8 +3817,7 @@ namespace Ps2ParametersManager
         /// </summary>
         public void UpdateOperateSettingsRAMParameter()
         {
-            List<IParameter> operateSettingRAMParameters = new List<IParameter>();
-            operateSettingRAMParameters =
+            List<IParameter> operateSettingRAMParameters =
                 deviceModel.GetGroup("OperateSettingParameters").GetParameters() as List<IParameter>;
    
             string driveActiveConfID = GetActiveConfID(this.ActiveGP.ConfId);
@@ -3884,8 +3840,7 @@ namespace Ps2ParametersManager
         /// </summary>
         public void UpdateRAMParameterValuesToActiveGp(string driveActiveConfID)
         {
-            List<IParameter> operateSettingRAMParameters = new List<IParameter>();
-            operateSettingRAMParameters = 
+            List<IParameter> operateSettingRAMParameters =
                 deviceModel.GetGroup("OperateSettingParameters").GetParameters() as List<IParameter>;
             foreach (IParameter operateRAMParameter in operateSettingRAMParameters)
             {
@@ -3975,7 +3930,7 @@ namespace Ps2ParametersManager
 
                 if (confDontUpdate != null)
                 {
-                    if (confDontUpdate == gp.ConfId && confDontUpdate != null)
+                    if (confDontUpdate == gp.ConfId)
                     {
                         set = false;
                     }
@@ -4114,7 +4069,6 @@ namespace Ps2ParametersManager
         /// </summary>
         public void UpdateCommonParameters()
         {
-            struct_GP auxGp = this.ActiveGP;
             int iValue = 0;
             foreach (struct_GP gp in this.DicoGpByConfId.Values)
             {
@@ -4122,8 +4076,6 @@ namespace Ps2ParametersManager
                 //...already updates which are going to be gotten with the GpToPmUpdate (the same applies to pm, it already receives updates from gp with GPToPmUpdate)
                 if (gp.ConfId != this.ActiveGP.ConfId)
                 {
-                    new GPInhibateGPUpdate();
-
                     //we do not want to call  update method from common parameters in order to avoid infinite loops
                     foreach (KeyValuePair<IAttribute, string> kvPair in this.ActiveGP.dicoParamMnemoByAttValue)
                     {
@@ -4224,8 +4176,7 @@ namespace Ps2ParametersManager
         }
         public bool GetWritingAccess(int timeToWait)
         {
-            bool ret=System.Threading.Monitor.TryEnter(PS2ParametersManagerBrickLocker, timeToWait);
-            return ret;
+            return System.Threading.Monitor.TryEnter(PS2ParametersManagerBrickLocker, timeToWait);
         }
         public void ReleaseWritingAccess()
         {
@@ -4310,7 +4261,7 @@ namespace Ps2ParametersManager
                     int modbusAddress;
                     string modbusAddressParameter;
                     if (   (sxyzAttributeInActiveConf = GetAttributeOfParameterFromRAM(sxyzParameterId, AttributeNames.Value)) != null
-                        && int.TryParse((adxxAttribute.AsObject()).ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out modbusAddress)
+                        && int.TryParse(adxxAttribute.AsObject().ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out modbusAddress)
                         && modbusAddressParameterId.TryGetValue(modbusAddress, out modbusAddressParameter)
                         && (sxyzAttribute = GetAttributeOfParameterFromActiveConf(modbusAddressParameter, AttributeNames.Value)) != null)
                     {
@@ -4385,17 +4336,12 @@ namespace Ps2ParametersManager
                         }
                     }
 
-                    object[] executeServiceResult = kernel.ServicesManager.ExecuteInternalService(ParametersManagerServicesId, PMServicesType.WriteDisplayedValue, valueAttribute, toWriteValue);
-                    executeServiceResult = kernel.ServicesManager.ExecuteInternalService(ParametersManagerServicesId, PMServicesType.GetCurrentValue, valueAttribute);
+                    kernel.ServicesManager.ExecuteInternalService(ParametersManagerServicesId, PMServicesType.WriteDisplayedValue, valueAttribute, toWriteValue);
+                    kernel.ServicesManager.ExecuteInternalService(ParametersManagerServicesId, PMServicesType.GetCurrentValue, valueAttribute);
                     
                     if (commandActive && editingAttribute != null)
                     {
                         editingAttribute.ChangeFrom(this, false);
-                    }
-                    
-                    if (executeServiceResult != null && executeServiceResult.Length > 0)
-                    {
-                        object getCurrentValueResult = executeServiceResult[0];
                     }
                 }
             }

@@ -3864,7 +3864,7 @@ namespace Ps2ParametersManager
             bool toReturn = false;
 
             if (sMnemo == _CNFS_PARAMETER_NAME_STR &&
-                (iValue - 1) >= 0 && (iValue - 1) <= 2)
+                (iValue - 1) >= (int)eConfId.Conf0 && (iValue - 1) <= (int)eConfId.Conf2)
             {
                 //If the value of CNFS is Ok
                 eConfId newActiveGpId = (eConfId)(iValue - 1);
@@ -3876,7 +3876,7 @@ namespace Ps2ParametersManager
 
                     //after a conf change by refresh button, if the active conf is not RAM, 
                     //then the user is informed in the HMI that s/he has to exit offline mode so that the device conf will be updated to the new rack
-                    //Task UT_62 : Display Warning prior to writing the configuration in the device
+                    //Display Warning prior to writing the configuration in the device
                     if (ActiveGPId != eConfId.RAM)
                     {
                         DisplayConfigurationChangeWarning();

@@ -1905,11 +1905,11 @@ namespace Ps2ParametersManager
         {
             if (rootGroup.Id.Contains(partialGroupName))
             {
-                string activityCheckingParameterId = GetParameterLocalId(rootGroup, parameterId);
+                string parameterLocalId = GetParameterLocalId(rootGroup, parameterId);
 
-                if (!string.IsNullOrEmpty(activityCheckingParameterId))
+                if (!string.IsNullOrEmpty(parameterLocalId))
                 {
-                    rootGroup.RemoveParameter(activityCheckingParameterId);
+                    rootGroup.RemoveParameter(parameterLocalId);
                 }
             }
 
@@ -4385,15 +4385,15 @@ namespace Ps2ParametersManager
             bool isFrequencyThresholdExceeded = false;
             string frh = GetRawValueFromDisplayedValue(frhAttribute.AsDisplayedValue(), ((IParameter)frhAttribute.Parent).Id);
             string frequencyThreshold = GetRawValueFromDisplayedValue(frequencyThresholdAttribute.AsDisplayedValue(), ((IParameter)frequencyThresholdAttribute.Parent).Id);
-            int frh2IntegerValue;
+            int frhIntegerValue;
             int frequencyThresholdIntegerValue;
             if (   motorRunningAtt != null
                 && motorRunningAtt.AsBoolean()
-                && int.TryParse(frh, NumberStyles.Integer, CultureInfo.InvariantCulture, out frh2IntegerValue)
+                && int.TryParse(frh, NumberStyles.Integer, CultureInfo.InvariantCulture, out frhIntegerValue)
                 && int.TryParse(frequencyThreshold, NumberStyles.Integer, CultureInfo.InvariantCulture, out frequencyThresholdIntegerValue)
             )
             {
-                isFrequencyThresholdExceeded = frh2IntegerValue >= frequencyThresholdIntegerValue;
+                isFrequencyThresholdExceeded = frhIntegerValue >= frequencyThresholdIntegerValue;
             }
             return isFrequencyThresholdExceeded;
         }
